@@ -102,7 +102,7 @@ int SHGetSpecialFolderPathW(void *hwnd, uint16_t *path, int folder, int create)
 	return 0;
 }
 
-/* The item ID list is a malloc'd block that holds the folder's UTF-16 path; CoTaskMemFree frees it. */
+/* The item ID list is a calloc'd block that holds the folder's UTF-16 path; CoTaskMemFree frees it. */
 int SHParseDisplayName(const uint16_t *name, void *bindingContext, void **pidl, uint32_t sfgaoIn, uint32_t *sfgaoOut)
 {
 	char utf8[MAX_PATH * 4], buf[MAX_PATH * 4];
@@ -113,7 +113,7 @@ int SHParseDisplayName(const uint16_t *name, void *bindingContext, void **pidl, 
 	for (size_t i = 0; i < sizeof shellNames / sizeof shellNames[0]; i++) {
 		if (strcasecmp(shellNames[i].name, utf8) == 0) {
 			folder_path(shellNames[i].common, shellNames[i].path, buf, sizeof buf);
-			*pidl = malloc(MAX_PATH * 2);
+			*pidl = calloc(MAX_PATH, 2);
 			to_utf16(buf, *pidl, MAX_PATH);
 			return 0;
 		}

@@ -12,7 +12,7 @@ namespace SpecialFolderNavigator.Core
 		/// All other paths derive from the executable's location, so the data folder moves with the
 		/// program.
 		/// </summary>
-		public static readonly string ExePath = Process.GetCurrentProcess().MainModule.FileName;
+		public static readonly string ExePath = System.Windows.Forms.Application.ExecutablePath;
 		/// <summary>
 		/// The app config is the executable's full file name plus ".config".
 		/// </summary>
