@@ -15,16 +15,21 @@ namespace Tests
 
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string path = Path.Combine(dir, "sub", "data.dat");
+            string bareName = Guid.NewGuid().ToString("N") + ".dat";
             try
             {
                 Assert.Equal("", CryptoUtil.DecryptFromFile(path, "pw"));
                 CryptoUtil.EncryptToFile(path, "保存", "pw");
                 Assert.Equal("保存", CryptoUtil.DecryptFromFile(path, "pw"));
                 Assert.True(CryptoUtil.IsValidFile(path));
+
+                CryptoUtil.EncryptToFile(bareName, "保存", "pw");
+                Assert.Equal("保存", CryptoUtil.DecryptFromFile(bareName, "pw"));
             }
             finally
             {
                 Directory.Delete(dir, true);
+                File.Delete(bareName);
             }
         }
 

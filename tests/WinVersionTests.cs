@@ -1,3 +1,4 @@
+using System;
 using Renvirix.Utils;
 using Xunit;
 
@@ -8,10 +9,13 @@ namespace Tests
         [Fact]
         public void GetsRunningVersionFromRtlGetVersion()
         {
+            // A native 64-bit process on 64-bit Windows has no PROCESSOR_ARCHITEW6432.
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "AMD64");
             WinVersionInfo current = WinVersion.GetWinVersion();
             Assert.Equal(WinVersion.Win11_23H2, current);
             Assert.Equal(WinProductType.Workstation, current.ProductType);
             Assert.StartsWith("Windows 11", current.ReleaseName);
+            Assert.Equal("AMD64", current.ProcessorArchitecture);
             Assert.Same(current, WinVersion.GetWinVersion());
         }
 

@@ -167,9 +167,9 @@ namespace Renvirix.Utils
         /// <param name="password">共通鍵に利用するパスワード</param>
         public static void EncryptToFile(string path, string text, string password)
         {
-            // Creates the parent folder first, because WriteAllBytes does not create missing
-            // directories.
-            if (!Directory.Exists(Path.GetDirectoryName(path)))
+            // Creates the parent folder first, when the path names one, because WriteAllBytes
+            // does not create missing directories.
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(path)) && !Directory.Exists(Path.GetDirectoryName(path)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
             }
@@ -297,11 +297,12 @@ namespace Renvirix.Utils
             if (CachedHeader == null)
             {
                 byte[] versionType = ByteUtil.UintToLittleEndian(DataVersion);
-                CachedHeader = new byte[HeaderLength];
+                byte[] header = new byte[HeaderLength];
 
-                Buffer.BlockCopy(DataType, 0, CachedHeader, 0, DataType.Length);
-                Buffer.BlockCopy(versionType, 0, CachedHeader, DataType.Length, versionType.Length);
-                Buffer.BlockCopy(HeaderSeparator, 0, CachedHeader, HeaderLength - HeaderSeparator.Length, HeaderSeparator.Length);
+                Buffer.BlockCopy(DataType, 0, header, 0, DataType.Length);
+                Buffer.BlockCopy(versionType, 0, header, DataType.Length, versionType.Length);
+                Buffer.BlockCopy(HeaderSeparator, 0, header, HeaderLength - HeaderSeparator.Length, HeaderSeparator.Length);
+                CachedHeader = header;
             }
 
             return CachedHeader;

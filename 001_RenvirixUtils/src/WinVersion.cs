@@ -122,7 +122,7 @@ namespace Renvirix.Utils
                 {
                     releaseName = "Windows 11 " + GetRunningVersionNameFromRegistry();
                 }
-                else
+                else if (osInfo.dwMajorVersion >= 10)
                 {
                     releaseName = "Windows 10 " + GetRunningVersionNameFromRegistry();
                 }
@@ -154,7 +154,7 @@ namespace Renvirix.Utils
 
             if (string.IsNullOrEmpty(architectureType))
             {
-                architectureType = "X86";
+                architectureType = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") ?? "X86";
             }
 
             _cachedVersion = new WinVersionInfo((int)osInfo.dwMajorVersion, (int)osInfo.dwMinorVersion,
