@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 
 namespace Renvirix.Utils
 {
@@ -82,7 +81,6 @@ namespace Renvirix.Utils
                             Buffer.BlockCopy(salt, 0, saltAndIvAndEncrypted, 0, salt.Length);
                             Buffer.BlockCopy(iv, 0, saltAndIvAndEncrypted, salt.Length, iv.Length);
                             Buffer.BlockCopy(encrypted, 0, saltAndIvAndEncrypted, salt.Length + iv.Length, encrypted.Length);
-                            Encoding.UTF8.GetBytes(Convert.ToBase64String(saltAndIvAndEncrypted));
 
                             byte[] header = GetHeader();
 
@@ -133,8 +131,7 @@ namespace Renvirix.Utils
 
             Buffer.BlockCopy(fixedData, 0, salt, 0, 16);
             Buffer.BlockCopy(fixedData, 16, iv, 0, 16);
-            // Offset 32 is salt plus IV, and happens to equal HeaderLength.
-            Buffer.BlockCopy(fixedData, HeaderLength, encrypted, 0, encrypted.Length);
+            Buffer.BlockCopy(fixedData, salt.Length + iv.Length, encrypted, 0, encrypted.Length);
 
             using (var rfc2898DeriveBytes = new Rfc2898DeriveBytes(password, salt, 10000))
             {

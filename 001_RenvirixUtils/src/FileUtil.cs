@@ -24,58 +24,58 @@ namespace Renvirix.Utils
             }
 
             string unit;
-            long base_;
+            long exponent;
 
             // Uses binary units: 1536 bytes gives 1.5KB, and 1048576 bytes gives 1MB.
             if (size >= Math.Pow(2, 80))
             {
-                base_ = 80;
+                exponent = 80;
                 unit = "YB";
             }
             else if (size >= Math.Pow(2, 70))
             {
-                base_ = 70;
+                exponent = 70;
                 unit = "ZB";
             }
             else if (size >= Math.Pow(2, 60))
             {
-                base_ = 60;
+                exponent = 60;
                 unit = "EB";
             }
             else if (size >= Math.Pow(2, 50))
             {
-                base_ = 50;
+                exponent = 50;
                 unit = "PB";
             }
             else if (size >= Math.Pow(2, 40))
             {
-                base_ = 40;
+                exponent = 40;
                 unit = "TB";
             }
             else if (size >= Math.Pow(2, 30))
             {
-                base_ = 30;
+                exponent = 30;
                 unit = "GB";
             }
             else if (size >= Math.Pow(2, 20))
             {
-                base_ = 20;
+                exponent = 20;
                 unit = "MB";
             }
             else if (size >= Math.Pow(2, 10))
             {
-                base_ = 10;
+                exponent = 10;
                 unit = "KB";
             }
             else
             {
-                base_ = 0;
+                exponent = 0;
                 unit = "B";
             }
 
             // Rounds halves away from zero; with rounding 2, 1.005 becomes 1.01 only if the double
             // is exactly that value.
-            return $"{Math.Round((size / Math.Pow(2, base_)), rounding, MidpointRounding.AwayFromZero)}{unit}";
+            return $"{Math.Round((size / Math.Pow(2, exponent)), rounding, MidpointRounding.AwayFromZero)}{unit}";
         }
 
         /// <summary>

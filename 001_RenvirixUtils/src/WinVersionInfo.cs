@@ -55,9 +55,9 @@ namespace Renvirix.Utils
                                 // Unlisted 10.0 builds are labelled by threshold: 22100 becomes
                                 // "Windows 11 unknown" and 19046 becomes "Windows 10 unknown".
                                 if (Build >= 22000)
-                                    return $"Windows 11 unknown";
+                                    return "Windows 11 unknown";
                                 else
-                                    return $"Windows 10 unknown";
+                                    return "Windows 10 unknown";
                             }
                         default: return "Windows release unknown";
                     }
@@ -140,14 +140,8 @@ namespace Renvirix.Utils
             var other = obj as WinVersionInfo;
             if (other is null) return false;
 
-            var major1 = this.Major;
-            var minor1 = this.Minor;
-            var build1 = this.Build;
-            var major2 = other.Major;
-            var minor2 = other.Minor;
-            var build2 = other.Build;
             // Uses the same three fields as CompareTo, so == agrees with CompareTo returning 0.
-            return (major1 == major2) && (minor1 == minor2) && (build1 == build2);
+            return (Major == other.Major) && (Minor == other.Minor) && (Build == other.Build);
         }
         #endregion
 
