@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows DLLs that 001_RenvirixUtils/src/WinAPI imports (ntdll, shell32, ole32,
+ * Stand-in for the Windows DLLs that Renvirix.Utils/src/WinAPI imports (ntdll, shell32, ole32,
  * shlwapi), so that the program and its tests run under Mono on Linux. The build compiles it into
  * libntdll.so, libshell32.so, libole32.so and libshlwapi.so beside Renvirix.Utils.dll.
  * Only the called functions are here. Strings are UTF-16 as the imports declare (CharSet.Unicode);
