@@ -122,16 +122,16 @@ namespace Renvirix.Utils
                 return "";
             }
 
-            byte[] fixedData = new byte[data.Length - HeaderLength];
-            Buffer.BlockCopy(data, HeaderLength, fixedData, 0, data.Length - HeaderLength);
+            byte[] saltAndIvAndEncrypted = new byte[data.Length - HeaderLength];
+            Buffer.BlockCopy(data, HeaderLength, saltAndIvAndEncrypted, 0, data.Length - HeaderLength);
 
             byte[] salt = new byte[16];
             byte[] iv = new byte[16];
-            byte[] encrypted = new byte[fixedData.Length - (salt.Length + iv.Length)];
+            byte[] encrypted = new byte[saltAndIvAndEncrypted.Length - (salt.Length + iv.Length)];
 
-            Buffer.BlockCopy(fixedData, 0, salt, 0, 16);
-            Buffer.BlockCopy(fixedData, 16, iv, 0, 16);
-            Buffer.BlockCopy(fixedData, salt.Length + iv.Length, encrypted, 0, encrypted.Length);
+            Buffer.BlockCopy(saltAndIvAndEncrypted, 0, salt, 0, 16);
+            Buffer.BlockCopy(saltAndIvAndEncrypted, 16, iv, 0, 16);
+            Buffer.BlockCopy(saltAndIvAndEncrypted, salt.Length + iv.Length, encrypted, 0, encrypted.Length);
 
             using (var rfc2898DeriveBytes = new Rfc2898DeriveBytes(password, salt, 10000))
             {
